@@ -49,7 +49,7 @@ namespace AwsDynamoDBQueryApp
             {
                 UserPassWord.Password = "none";
             }
-            HttpWebRequest request = (HttpWebRequest)WebRequest.Create("https://login-service.example/tools/api_login.php");
+            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(Properties.Settings.Default.LoginServiceUrl);
             request.ContentType = "application/json";
             request.Method = "POST";
 

@@ -624,7 +624,7 @@ namespace AwsDynamoDBQueryApp
 				var payloadAV = item["Payload"];
 				var seqSortAV = item["SeqSort"];
 
-				if (payloadAV != null && !payloadAV.NULL)
+				if (payloadAV != null && payloadAV.NULL != true)
 				{
 					DeviceDBUnit unit = new DeviceDBUnit();
 					unit.Create(payloadAV, long.Parse(seqSortAV.N));
@@ -709,7 +709,7 @@ namespace AwsDynamoDBQueryApp
 				var payloadAV = item["Payload"];
 				var seqSortAV = item["SeqSort"];
 
-				if (payloadAV != null && !payloadAV.NULL)
+				if (payloadAV != null && payloadAV.NULL != true)
 				{
 					// count is a field that is never reset here, so row numbers continue from any
 					// earlier single query.
@@ -1490,7 +1490,7 @@ namespace AwsDynamoDBQueryApp
 				var payloadAV = item["Payload"];
 				var seqSortAV = item["SeqSort"];
 
-				if (payloadAV != null && !payloadAV.NULL)
+				if (payloadAV != null && payloadAV.NULL != true)
 				{
 					count += 1;
 					DeviceDBUnit unit = new DeviceDBUnit(count, payloadAV, long.Parse(seqSortAV.N), deviceName);
