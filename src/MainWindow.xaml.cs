@@ -849,6 +849,42 @@ namespace AwsDynamoDBQueryApp
 
 		public void BatchDeleteItems()
 		{
+			if (dynamoDBClient == null)
+				return;
+
+			string tableName = "SydaniaIotDynamoDB";
+			// DynamoDB takes at most 25 write requests in one BatchWriteItem call.
+			for (int i = 0; i < DeviceDataList.Count; i += 25)
+			{
+				List<WriteRequest> deleteRequests = new List<WriteRequest>();
+				foreach (DeviceDBUnit unit in DeviceDataList.Skip(i).Take(25))
+				{
+					deleteRequests.Add(new WriteRequest
+					{
+						DeleteRequest = new DeleteRequest
+						{
+							Key = new Dictionary<string, AttributeValue>
+							{
+								{ "SeqNumber", new AttributeValue { S = inputMacAdress.Text } },
+								{ "SeqSort", new AttributeValue { N = unit.SeqSort.ToString() } }
+							}
+						}
+					});
+				}
+
+				BatchWriteItemRequest request = new BatchWriteItemRequest
+				{
+					RequestItems = new Dictionary<string, List<WriteRequest>>()
+					{
+						{ tableName, deleteRequests }
+					}
+				};
+				dynamoDBClient.BatchWriteItem(request);
+			}
+
+			_dataManager.DeleteData(inputMacAdress.Text);
+			DeviceDataList.Clear();
+			dataGrid.Items.Clear();
 		}
 		#endregion
 
