@@ -1001,9 +1001,7 @@ namespace AwsDynamoDBQueryApp
 				DateTime startDate = DateTime.Parse(DeviceDataList[0].DeviceTime);
 				DateTime endDate = DateTime.Parse(DeviceDataList[DeviceDataList.Count - 1].DeviceTime);
 				saveDialog.Filter = "CSV File (*.csv)|*.csv";
-				// ToShortDateString follows the current culture and may contain '/' characters,
-				// which are not allowed in a file name.
-				saveDialog.FileName = string.Format("{0}_{1}_{2}.csv", DeviceDataList[0].Id, startDate.ToShortDateString(), endDate.ToShortDateString());
+				saveDialog.FileName = string.Format("{0}_{1}_{2}.csv", DeviceDataList[0].Id, startDate.ToString("yyyy-MM-dd"), endDate.ToString("yyyy-MM-dd"));
 				if (saveDialog.ShowDialog() == true)
 				{
 					try
@@ -1322,6 +1320,7 @@ namespace AwsDynamoDBQueryApp
 
 		private void BatchDataDownload()
 		{
+			DeviceDataList.Clear();
 			dataGrid.Items.Clear();
 
 			//1. 다운로드할 작업 리스트 만들기
@@ -1620,11 +1619,13 @@ namespace AwsDynamoDBQueryApp
 					//마지막 다운로드 duty에 대한 처리
 					if (_dataManager.isCheckData(dev.macaddress))
 					{
+						DeviceDataList.Clear();
 						dataGrid.Items.Clear();
 						List<DeviceDBUnit> dataList = _dataManager.LoadData(dev.macaddress);
 
 						foreach (var deviceUnit in dataList)
 						{
+							DeviceDataList.Add(deviceUnit);
 							dataGrid.Items.Add(deviceUnit);
 						}
 					}
