@@ -555,6 +555,7 @@ namespace AwsDynamoDBQueryApp
 			this.IsEnabled = true;
 			excuteButton.IsEnabled = true;
 			toCSVButton.IsEnabled = true;
+			BatchDownLoadButton.IsEnabled = true;
 		}
 
 		public void QueryToday(string macaddress)
@@ -1459,6 +1460,9 @@ namespace AwsDynamoDBQueryApp
 				_downloadCount = taskLst.Count;
 				_currentDownloadCount = 0;
 				DownloadProgressBar.Value = 0.0f;
+				BatchDownLoadButton.IsEnabled = true;
+				excuteButton.IsEnabled = true;
+				toCSVButton.IsEnabled = true;
 			}
 		}
 
@@ -1604,6 +1608,7 @@ namespace AwsDynamoDBQueryApp
 					DownloadProgreeBarTextBlock.Text = "Complete";
 					//버튼들 Enable
 					excuteButton.IsEnabled = true;
+					BatchDownLoadButton.IsEnabled = true;
 
 					this.IsEnabled = true;
 					m_QueryIng = false;
@@ -1683,6 +1688,10 @@ namespace AwsDynamoDBQueryApp
 			}
 
 			DownloadProgreeBarTextBlock.Text = string.Format("{0}/{1}", _currentDownloadCount, _downloadCount);
+
+			m_QueryIng = true;
+			_checkboxLstBackup = _checkboxLst.ConvertAll(o => new Device(o));
+			BatchDataDownload();
 		}
 
 		#endregion
