@@ -1583,10 +1583,8 @@ namespace AwsDynamoDBQueryApp
 
 				_dataManager.CloneData(macaddress, sortedList);
 				}
-				// This counter is shared by all batch tasks and is incremented from their
-				// continuations; InvokeDownloadProgressBar compares it with _downloadCount to
-				// detect the last finished device.
-				_currentDownloadCount++;
+				// InvokeDownloadProgressBar counts this device on the UI thread and compares the
+				// count with _downloadCount to detect the last finished device.
 				InvokeDownloadProgressBar();
 				InvokeTreeViewItemCheckBoxOff(macaddress);
 			}
@@ -1596,6 +1594,7 @@ namespace AwsDynamoDBQueryApp
 		{
 			this.Dispatcher.Invoke(() =>
 			{
+				_currentDownloadCount++;
 				DownloadProgressBar.Value = ((float)_currentDownloadCount / (float)_downloadCount) * 100.0f;
 				DownloadProgreeBarTextBlock.Text = string.Format("{0}/{1}", _currentDownloadCount, _downloadCount);
 				// Completion is detected by equality, so if one device stops early the reset, the
