@@ -1563,7 +1563,7 @@ namespace AwsDynamoDBQueryApp
 					// selecting the device later shows the "No Data" label instead of leaving old
 					// rows.
 					InvokeTreeViewItemImage(macaddress, "true"); //이미지 바궈줌!!
-					_dataManager.CloneData(macaddress, new List<DeviceDBUnit>());
+					this.Dispatcher.Invoke(() => _dataManager.CloneData(macaddress, new List<DeviceDBUnit>()));
 
 				}
 				else
@@ -1581,7 +1581,7 @@ namespace AwsDynamoDBQueryApp
 					o.No = startIndex++;
 				}
 
-				_dataManager.CloneData(macaddress, sortedList);
+				this.Dispatcher.Invoke(() => _dataManager.CloneData(macaddress, sortedList));
 				}
 				// InvokeDownloadProgressBar counts this device on the UI thread and compares the
 				// count with _downloadCount to detect the last finished device.
