@@ -1069,7 +1069,7 @@ namespace AwsDynamoDBQueryApp
 		{
 			using (StreamWriter sw = new StreamWriter(fileName, false, Encoding.Default))
 			{
-				sw.WriteLine("Device: {0}", _currentDownloadDeviceFilName);
+				sw.WriteLine("Device: {0}", _currentselectedFileName);
 				sw.WriteLine("SaveDate: {0}", DateTime.Now);
 				sw.WriteLine("No, MeasuredTime, ID, PM2.5, PM1.0, CO2, Voc, Temperature, Humidity");
 				string macAddress = DeviceDataList[0].Id;
@@ -1828,7 +1828,7 @@ namespace AwsDynamoDBQueryApp
 						{
 							using (StreamWriter sw = new StreamWriter(csvFileNmae, false, Encoding.Default))
 							{
-								sw.WriteLine("Device: {0}", _currentDownloadDeviceFilName);
+								sw.WriteLine("Device: {0}-{1}-{2}", item.homename, item.roomname, item.devicename);
 								sw.WriteLine("SaveDate: {0}", DateTime.Now);
 								sw.WriteLine("No, MeasuredTime, ID, PM2.5, PM1.0, CO2, Voc, Temperature, Humidity");
 								string macAddress = dataList[0].Id;
@@ -1934,7 +1934,7 @@ namespace AwsDynamoDBQueryApp
 							{
 								using (StreamWriter sw = new StreamWriter(csvFileNmae, false, Encoding.Default))
 								{
-									sw.WriteLine("Device: {0}", _currentDownloadDeviceFilName);
+									sw.WriteLine("Device: {0}-{1}-{2}", item.homename, item.roomname, item.devicename);
 									sw.WriteLine("SaveDate: {0}", DateTime.Now);
 									sw.WriteLine("No{0}MeasuredTime{0}ID{0}PM10{0}PM2.5{0}PM1.0{0}CO2{0}Voc{0}Temperature{0}Humidity", numberFormatStr);
 
