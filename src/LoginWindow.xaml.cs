@@ -49,42 +49,51 @@ namespace AwsDynamoDBQueryApp
             {
                 UserPassWord.Password = "none";
             }
-            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(Properties.Settings.Default.LoginServiceUrl);
-            request.ContentType = "application/json";
-            request.Method = "POST";
-
-            using (var streamWriter = new StreamWriter(request.GetRequestStream()))
+            try
             {
-                var json = new JavaScriptSerializer().Serialize(new
+                HttpWebRequest request = (HttpWebRequest)WebRequest.Create(Properties.Settings.Default.LoginServiceUrl);
+                request.ContentType = "application/json";
+                request.Method = "POST";
+
+                using (var streamWriter = new StreamWriter(request.GetRequestStream()))
                 {
-                    cmd = 1,
-                    req = "token",
-                    dt = UserID.Text,
-                    pw = UserPassWord.Password,
-                    lt = _loginType
-                });
-                streamWriter.Write(json);
+                    var json = new JavaScriptSerializer().Serialize(new
+                    {
+                        cmd = 1,
+                        req = "token",
+                        dt = UserID.Text,
+                        pw = UserPassWord.Password,
+                        lt = _loginType
+                    });
+                    streamWriter.Write(json);
+                }
+
+                using (var streamReader = new StreamReader(((HttpWebResponse)request.GetResponse()).GetResponseStream()))
+                {
+                    var response = streamReader.ReadToEnd();
+                    Console.Write(response);
+                    JavaScriptSerializer ser = new JavaScriptSerializer();
+                    var token = ser.Deserialize(response,typeof(LoginData)) as LoginData;
+                    if (token.error == 0 )
+                    {
+                        Console.WriteLine("login OK");
+                        _mainWindow.MainWindowInit(token.home);
+                        this.Close();
+                    }
+                    else
+                    {
+                        SignInBtn.IsEnabled = true;
+                        Console.WriteLine("login Failure");
+                        UserPassWord.Password = "";
+                        MessageBox.Show(this, "Login Failure", "Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
+                    }
+                }
             }
-
-            using (var streamReader = new StreamReader(((HttpWebResponse)request.GetResponse()).GetResponseStream()))
+            catch (WebException ex)
             {
-                var response = streamReader.ReadToEnd();
-                Console.Write(response);
-                JavaScriptSerializer ser = new JavaScriptSerializer();
-                var token = ser.Deserialize(response,typeof(LoginData)) as LoginData;
-                if (token.error == 0 )
-                {
-                    Console.WriteLine("login OK");
-                    _mainWindow.MainWindowInit(token.home);
-                    this.Close();
-                }
-                else
-                {
-                    SignInBtn.IsEnabled = true;
-                    Console.WriteLine("login Failure");
-                    UserPassWord.Password = "";
-                    MessageBox.Show(this, "Login Failure", "Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
-                }
+                SignInBtn.IsEnabled = true;
+                UserPassWord.Password = "";
+                MessageBox.Show(this, ex.Message, "Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
             }
 
         }

@@ -611,7 +611,7 @@ namespace AwsDynamoDBQueryApp
 				}
 			};
 
-			queryRequest.ProjectionExpression = "Payload";
+			queryRequest.ProjectionExpression = "SeqNumber, SeqSort, Payload";
 			queryRequest.ConsistentRead = true;
 			queryRequest.Limit = limit;
 			queryRequest.ExclusiveStartKey = lastKeyEvaluated;
@@ -929,7 +929,7 @@ namespace AwsDynamoDBQueryApp
 			}
 
 			//1. 체크 박스가 한 개 이상이면 다중 다운로드
-			if (DatePickStart.SelectedDate.Value > DatePickEnd.SelectedDate.Value)
+			if (DatePickStart.SelectedDate > DatePickEnd.SelectedDate)
 			{
 				MessageBox.Show(this, "Warning startDate > endDate.", "Warning", MessageBoxButton.OK, MessageBoxImage.Exclamation);
 				return;
@@ -1109,7 +1109,14 @@ namespace AwsDynamoDBQueryApp
 
 			if (MessageBox.Show(dateRangeStr, "삭제 확인", MessageBoxButton.YesNo) == MessageBoxResult.Yes)
 			{
-				BatchDeleteItems();
+				try
+				{
+					BatchDeleteItems();
+				}
+				catch (Exception ex)
+				{
+					MessageBox.Show(this, ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+				}
 			}
 		}
 
@@ -1523,6 +1530,24 @@ namespace AwsDynamoDBQueryApp
 			queryRequest.ReturnConsumedCapacity = "TOTAL";
 			queryRequest.ScanIndexForward = true;
 			var result = dynamoDBClient.QueryAsync(queryRequest);
+			try
+			{
+				await result;
+			}
+			catch (Exception ex)
+			{
+				// A failed query stops the whole download as Cancel does: closing the wait window
+				// runs stopQuery, which turns the window and the buttons back on.
+				this.Dispatcher.Invoke(() =>
+				{
+					if (m_waitWindow != null)
+					{
+						m_waitWindow.Close();
+						MessageBox.Show(this, ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+					}
+				});
+				return;
+			}
 
 			foreach (var item in (await result).Items)
 			{
