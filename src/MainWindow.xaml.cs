@@ -1467,9 +1467,7 @@ namespace AwsDynamoDBQueryApp
 				_downloadCount = taskLst.Count;
 				_currentDownloadCount = 0;
 				DownloadProgressBar.Value = 0.0f;
-				BatchDownLoadButton.IsEnabled = true;
-				excuteButton.IsEnabled = true;
-				toCSVButton.IsEnabled = true;
+				stopQuery();
 			}
 		}
 
@@ -1632,7 +1630,6 @@ namespace AwsDynamoDBQueryApp
 					DownloadProgreeBarTextBlock.Text = "Complete";
 					//버튼들 Enable
 					excuteButton.IsEnabled = true;
-					BatchDownLoadButton.IsEnabled = true;
 
 					this.IsEnabled = true;
 					m_QueryIng = false;
