@@ -19,7 +19,6 @@ namespace AwsDynamoDBQueryApp
             Assembly thisAssembly = Assembly.GetExecutingAssembly();
 
             // Get the Name of the AssemblyFile
-            var assemblyName = new AssemblyName(args.Name);
             var dllName = args.Name.Substring(0, args.Name.IndexOf(',')) + ".dll";
 
             IEnumerable<string> resources = thisAssembly.GetManifestResourceNames().Where(s => s.EndsWith(dllName));

@@ -131,7 +131,7 @@ namespace AwsDynamoDBQueryApp
 
         private void LoginMethodChecked(object sender, RoutedEventArgs e)
         {
-            switch((sender as RadioButton).Name.ToString())
+            switch((sender as RadioButton).Name)
             {
                 default:
                     break;

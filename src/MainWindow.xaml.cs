@@ -221,8 +221,7 @@ namespace AwsDynamoDBQueryApp
 			if (_deviceLocationList.Count <= 0)
 			{ return; }
 
-			TreeViewItem mainItem = null;
-			mainItem = new TreeViewItem();
+			TreeViewItem mainItem = new TreeViewItem();
 
 			Image imageOfMainItem = new Image();
 			imageOfMainItem.Source = new BitmapImage(new Uri("pack://application:,,,/images/Pritenex_64.png"));
@@ -236,8 +235,7 @@ namespace AwsDynamoDBQueryApp
 			//집 탭 생성
 			foreach (DeviceLocation home in _deviceLocationList)
 			{
-				TreeViewItem homeItem = null;
-				homeItem = new TreeViewItem();
+				TreeViewItem homeItem = new TreeViewItem();
 
 				StackPanel homePannel = new StackPanel();
 				homePannel.Orientation = Orientation.Horizontal;
@@ -303,8 +301,7 @@ namespace AwsDynamoDBQueryApp
 				//디바이스 리스트에 Room 생성
 				foreach (string roomKey in roomKeyLst)
 				{
-					TreeViewItem roomItem = null;
-					roomItem = new TreeViewItem();
+					TreeViewItem roomItem = new TreeViewItem();
 
 					CheckBox roomCheckBox = new CheckBox();
 					roomCheckBox.IsThreeState = true;
@@ -336,8 +333,7 @@ namespace AwsDynamoDBQueryApp
 
 					foreach (Device dev in devices)
 					{
-						TreeViewItem deviceItem = null;
-						deviceItem = new TreeViewItem();
+						TreeViewItem deviceItem = new TreeViewItem();
 
 						// The parent links let ChangeTreeHomeFolderCheckBoxState reach the room
 						// checkbox from a device checkbox.
@@ -755,8 +751,7 @@ namespace AwsDynamoDBQueryApp
 				toCSVButton.IsEnabled = true;
 
 
-				var groupCount = DeviceDataList.Count;
-				if (groupCount <= 0)
+				if (DeviceDataList.Count <= 0)
 				{
 					home_office_deviceName_label.Text = "";
 					return;
@@ -941,8 +936,7 @@ namespace AwsDynamoDBQueryApp
 			{
 				// Copies are taken so that the list used for saving after download is not changed
 				// by later check and uncheck events.
-				List<Device> downloadDevice_backup = _checkboxLst.ConvertAll(o => new Device(o));
-				_checkboxLstBackup = downloadDevice_backup;
+				_checkboxLstBackup = _checkboxLst.ConvertAll(o => new Device(o));
 
 				//treeview 다운로드하는 부분 이미지 바꿔주기
 				foreach (KeyValuePair<string, TreeViewItem> item in _treeItemDictionary)
@@ -1011,8 +1005,7 @@ namespace AwsDynamoDBQueryApp
 					}
 					catch (Exception ex)
 					{
-						string va = string.Format("Save Excel Error : {0}", ex.Message);
-						MessageBox.Show(this, va, "Error", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+						MessageBox.Show(this, string.Format("Save Excel Error : {0}", ex.Message), "Error", MessageBoxButton.OK, MessageBoxImage.Exclamation);
 					}
 				}
 			}
@@ -1235,7 +1228,7 @@ namespace AwsDynamoDBQueryApp
 			Device device = checkBox.Tag as Device;
 			// Counts checkboxes across all devices of the parent room to set it to checked,
 			// unchecked or mixed (null).
-			TreeViewItem parentItem = device.parentTreeViewItem as TreeViewItem;
+			TreeViewItem parentItem = device.parentTreeViewItem;
 			foreach (var item in parentItem.Items)
 			{
 				foreach (var child in ((item as TreeViewItem).Header as StackPanel).Children)
@@ -1728,8 +1721,7 @@ namespace AwsDynamoDBQueryApp
 				if (startDate < DateTime.Parse(dv.createdate))
 				{
 					DateTime createDT = DateTime.Parse(dv.createdate);
-					string quo = createDT.ToShortDateString();
-					startDate = DateTime.Parse(string.Format("{0} 00:00:00", quo));
+					startDate = DateTime.Parse(string.Format("{0} 00:00:00", createDT.ToShortDateString()));
 				}
 
 				string deviceName = dv.homename + "/" + dv.roomname + "/" + dv.devicename;
@@ -1980,9 +1972,6 @@ namespace AwsDynamoDBQueryApp
 											break;
 										}
 
-										string voc = dataList[tempIndex].Voc;
-										string temp = dataList[tempIndex].Temp;
-
 										sw.WriteLine("{0}{10}{1}{10}{2}{10}{3}{10}{4}{10}{5}{10}{6}{10}{7}{10}{8}{10}{9}", no,
 																							dataList[tempIndex].DeviceTime,
 																							macAddress,
@@ -1990,8 +1979,8 @@ namespace AwsDynamoDBQueryApp
 																							dataList[tempIndex].Pm25,
 																							dataList[tempIndex].Pm10,
 																							dataList[tempIndex].Co2,
-																							voc,
-																							temp,
+																							dataList[tempIndex].Voc,
+																							dataList[tempIndex].Temp,
 																							dataList[tempIndex].Humi,
 																							numberFormatStr);
 

@@ -30,10 +30,10 @@ namespace AwsDynamoDBQueryApp
         }
         public void InvokeSetProcessText(String text)
         {
-            Dispatcher.Invoke((Action)(() =>
+            Dispatcher.Invoke(() =>
             {
                 m_label.Content = text;
-            }));
+            });
         }
      }
 }
