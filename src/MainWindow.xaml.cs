@@ -1370,18 +1370,18 @@ namespace AwsDynamoDBQueryApp
 				{
 					if (DatePickEnd.SelectedDate.HasValue)
 					{
-						DateTime startDate1 = DatePickStart.SelectedDate.Value;
-						DateTime endDate1 = DatePickEnd.SelectedDate.Value;
+						DateTime pickedStartDate = DatePickStart.SelectedDate.Value;
+						DateTime pickedEndDate = DatePickEnd.SelectedDate.Value;
 						// Setting 23:59:59 means a row on the end date is included even when it is
 						// after the start of that day.
-						endDate1 = DateTime.Parse(endDate1.ToShortDateString() + " 23:59:59");
+						pickedEndDate = DateTime.Parse(pickedEndDate.ToShortDateString() + " 23:59:59");
 						DateTime startDate;
 						// A device whose creation date falls after the whole picked range is
 						// skipped. If the range contains the creation date, the query starts from
 						// creation.
 						if (DatePickStart.SelectedDate.Value < DateTime.Parse(dv.createdate))
 						{
-							if (startDate1 < DateTime.Parse(dv.createdate) && endDate1 >= DateTime.Parse(dv.createdate))
+							if (pickedStartDate < DateTime.Parse(dv.createdate) && pickedEndDate >= DateTime.Parse(dv.createdate))
 							{
 								startDate = DateTime.Parse(dv.createdate);
 							}
@@ -1395,9 +1395,9 @@ namespace AwsDynamoDBQueryApp
 							// Without a creation-date clamp, the start is the local midnight of
 							// the picked day converted to UTC, so the epoch milliseconds match the
 							// SeqSort key space.
-							startDate = DateTime.Parse(startDate1.ToShortDateString() + " 00:00:00").ToUniversalTime();
+							startDate = DateTime.Parse(pickedStartDate.ToShortDateString() + " 00:00:00").ToUniversalTime();
 
-							if (endDate1 < DateTime.Parse(dv.createdate))
+							if (pickedEndDate < DateTime.Parse(dv.createdate))
 							{
 								continue;
 							}
@@ -1418,7 +1418,7 @@ namespace AwsDynamoDBQueryApp
 
 						Task task = new Task(() =>
 						{
-							AsyncQueryStartEndday(0, dv.macaddress, startDate, endDate1, new List<DeviceDBUnit>(), deviceName);
+							AsyncQueryStartEndday(0, dv.macaddress, startDate, pickedEndDate, new List<DeviceDBUnit>(), deviceName);
 						});
 						taskLst.Add(task);
 					}
@@ -1881,16 +1881,16 @@ namespace AwsDynamoDBQueryApp
 								{
 									// tempIndex is past the last written row here, so tempIndex -
 									// 1 is the last row of the final month.
-									DateTime date2 = DateTime.Parse(dataList[tempIndex - 1].DeviceTime);
+									DateTime lastDate = DateTime.Parse(dataList[tempIndex - 1].DeviceTime);
 									sw.Close();
-									string newFileName2 = string.Format("{0}~{1}.csv", date.ToString("yyyy-MM-dd"), date2.ToString("yyyy-MM-dd"));
+									string newFileName = string.Format("{0}~{1}.csv", date.ToString("yyyy-MM-dd"), lastDate.ToString("yyyy-MM-dd"));
 
-									if (FileExistCheck(target_path + newFileName2))
+									if (FileExistCheck(target_path + newFileName))
 									{
-										File.Delete(target_path + newFileName2);
+										File.Delete(target_path + newFileName);
 									}
 
-									Rename(target_path, fileName, newFileName2);
+									Rename(target_path, fileName, newFileName);
 								}
 							}
 						}
@@ -1942,7 +1942,7 @@ namespace AwsDynamoDBQueryApp
 							// The culture's list separator is used as the field delimiter so
 							// spreadsheet tools for that locale split the columns; with ';' the
 							// header and rows use ';'.
-							string numberFormatStr = System.Globalization.CultureInfo.CurrentCulture.TextInfo.ListSeparator;
+							string listSeparator = System.Globalization.CultureInfo.CurrentCulture.TextInfo.ListSeparator;
 							bool nextMonth = false;
 							try
 							{
@@ -1950,7 +1950,7 @@ namespace AwsDynamoDBQueryApp
 								{
 									sw.WriteLine("Device: {0}-{1}-{2}", item.homename, item.roomname, item.devicename);
 									sw.WriteLine("SaveDate: {0}", DateTime.Now);
-									sw.WriteLine("No{0}MeasuredTime{0}ID{0}PM10{0}PM2.5{0}PM1.0{0}CO2{0}Voc{0}Temperature{0}Humidity", numberFormatStr);
+									sw.WriteLine("No{0}MeasuredTime{0}ID{0}PM10{0}PM2.5{0}PM1.0{0}CO2{0}Voc{0}Temperature{0}Humidity", listSeparator);
 
 									string macAddress = dataList[0].Id;
 									// no restarts at 1 for each monthly file, unlike the stored No
@@ -1982,23 +1982,23 @@ namespace AwsDynamoDBQueryApp
 																							dataList[tempIndex].Voc,
 																							dataList[tempIndex].Temp,
 																							dataList[tempIndex].Humi,
-																							numberFormatStr);
+																							listSeparator);
 
 										tempIndex += 1; no += 1;
 									}
 
 									if (!nextMonth)
 									{
-										DateTime date2 = DateTime.Parse(dataList[tempIndex - 1].DeviceTime);
+										DateTime lastDate = DateTime.Parse(dataList[tempIndex - 1].DeviceTime);
 										sw.Close();
-										string newFileName2 = string.Format("{0}~{1}.csv", date.ToString("yyyy-MM-dd"), date2.ToString("yyyy-MM-dd"));
+										string newFileName = string.Format("{0}~{1}.csv", date.ToString("yyyy-MM-dd"), lastDate.ToString("yyyy-MM-dd"));
 
-										if (FileExistCheck(target_path + newFileName2))
+										if (FileExistCheck(target_path + newFileName))
 										{
-											File.Delete(target_path + newFileName2);
+											File.Delete(target_path + newFileName);
 										}
 
-										Rename(target_path, fileName, newFileName2); //파일 이름 변경
+										Rename(target_path, fileName, newFileName); //파일 이름 변경
 									}
 								}
 							}
